@@ -1,0 +1,766 @@
+using System;
+using System.Text;
+using DotNetNuke.Entities.Portals;
+using DotNetNuke.Entities.Tabs;
+using DotNetNuke.Entities.Users;
+using System.Text.RegularExpressions;
+using DotNetNuke.Common;
+using System.Security.Principal;
+using System.Globalization;
+using System.Data.OleDb;
+using ZalneLix.PropertyAgent.SEOUP.Plugin.Data;
+namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
+{
+    public static class PluginUtils
+    {
+        public static string ReplaceIllegalCharacters(bool replaceNonAlpha, string tabName, string replaceWith)
+        {
+            if (replaceNonAlpha)
+                tabName = Regex.Replace(tabName, "[^A-Za-z0-9-+_]", "");
+
+            if (replaceWith != string.Empty)
+            {
+                tabName = Regex.Replace(tabName, "[" + replaceWith + "]+", replaceWith);
+            }
+
+            tabName = Regex.Replace(tabName, "^" + replaceWith, "");
+
+            if (replaceWith == "+")
+                replaceWith = @"\+";
+
+            tabName = Regex.Replace(tabName, replaceWith + "$", "");
+            return tabName;
+        }
+
+        static string appendToTabPath(string path, TabInfo tab, string replaceCharacter, string replaceWith)
+        {
+            string tabName = Regex.Replace(Regex.Replace(tab.TabName.Replace("[L]", "").Replace("Log Viewer", "Event Viewer").Replace(replaceCharacter, replaceWith), @"([\!\:\;\'\`\%\""])", ""), @"([\&\$\+\,\/\=\?\@\~\#\<\>\\\.])", replaceWith);
+
+            tabName = ReplaceIllegalCharacters(false, tabName, replaceWith);
+
+            if (replaceWith != string.Empty)
+            {
+                path = path + "//" + tabName.Replace(replaceWith + replaceWith, replaceWith);
+                path = path.Replace(replaceWith + replaceWith, replaceWith);
+            }
+            else
+                path = path + "//" + tabName;
+            return path;
+        }
+        public static string ReturnTabPathUsingReplaceChar(TabInfo tab, string replaceWith)
+        {
+
+            string path = "";
+
+            if (tab.ParentId > -1)
+            {
+                var tc = new TabController();
+
+                TabInfo parentTab = tc.GetTab(tab.ParentId, tab.PortalID, true);
+                path = ReturnTabPathUsingReplaceChar(parentTab, replaceWith);
+            }
+
+            path = appendToTabPath(path, tab, " ", replaceWith);
+
+            return path;
+        }
+        public static string ReturnPortalAliasByTabId(int tabId)
+        {
+            return CacheUtils.ReturnPortalAliasByTabId(tabId);
+        }
+        private static string umlautReplace(string input)
+        {
+            input = Regex.Replace(input, "Ä", "Ae", RegexOptions.None);
+            input = Regex.Replace(input, "Ö", "Oe", RegexOptions.None);
+            input = Regex.Replace(input, "Ü", "Ue", RegexOptions.None);
+            input = Regex.Replace(input, "ä", "ae", RegexOptions.None);
+            input = Regex.Replace(input, "ö", "oe", RegexOptions.None);
+            input = Regex.Replace(input, "ü", "ue", RegexOptions.None);
+            input = Regex.Replace(input, "ß", "ss", RegexOptions.None);
+            return input;
+        }
+        public static string ReplaceNationalCharacters(string tabPath)
+        {
+            tabPath = umlautReplace(tabPath);
+
+
+            tabPath = tabPath.Normalize(System.Text.NormalizationForm.FormD);
+
+
+            var chars = tabPath.ToCharArray();
+            StringBuilder sb = new StringBuilder();
+
+            for (int i = 0; i < chars.Length; i++)
+            {
+                char c = chars[i];
+                if (CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
+                    sb.Append(c);
+            }
+
+            return sb.ToString();
+        }
+        public static bool ParseFreeUrlEx(string urlToParse, out string parsedUrl, string pageExtension, string replaceChar, bool encodeNationalChars)
+        {
+            //local variables
+            bool fRetVal = false;
+            parsedUrl = "";
+            string constParamPropID = "";
+            string constParamPropTypeID = "";
+
+            string urlParams = null;
+            string propTypeIDParamName = null;
+            string propIDParamName = null;
+            string tabIDParamName = null;
+
+            string portalAlias = "";
+
+            PortalAliasInfo paInfo = null;
+            string urlAlias = urlToParse.Replace("http://", "");
+
+            //get alias from urlParse
+            string[] urlParse = urlAlias.Split(Convert.ToChar("/"));
+            if (urlParse.Length > 0)
+            {
+                foreach (string domainPart in urlParse)
+                {
+                    if (portalAlias == "")
+                        portalAlias = domainPart;
+                    else
+                        portalAlias = portalAlias + "/" + domainPart;
+                    paInfo = PortalSettings.GetPortalAliasInfo(portalAlias);
+                    if (paInfo != null)
+                    {
+                        break;
+                    }
+                }
+                if (paInfo == null)
+                    portalAlias = "";
+            }
+            if (paInfo == null)
+            {
+                return false;
+            }
+
+            //get tabId from url
+            int tabId = getTabIdFromUrl(urlToParse, portalAlias);
+            if (tabId == -1)
+                { return false; }
+            constParamPropID = Consts._c_SEOPropertyID_DefValue;
+            constParamPropTypeID = Consts._c_SEOPropertyTypeID_DefValue;
+
+            //Default values not found?
+            bool pDefValuesFound = System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropTypeID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "ViewType", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                                || System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "View", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                                ? true : false;
+
+            if (!pDefValuesFound)
+            {
+                constParamPropID = CacheUtils.ReturnSEOPropertyIDByTabId(tabId);
+                constParamPropTypeID = CacheUtils.ReturnSEOPropertyTypeIDByTabId(tabId);
+            }
+            if (string.IsNullOrEmpty(constParamPropID) | string.IsNullOrEmpty(constParamPropTypeID))
+            {
+                return false;
+            }
+            if (System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropTypeID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "ViewType", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                 || System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "View", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            {
+                urlParams = urlToParse;
+
+                //if mapped to hompage
+                if (urlParams.Contains("?") && !Regex.IsMatch(urlToParse, @"^[^?]*/TabId/(\d+)(.*)$", RegexOptions.IgnoreCase))
+                {
+                    urlParams = urlParams.Substring(urlParams.IndexOf('?'), (urlParams.Length - urlParams.IndexOf('?')));
+                    urlParams = urlParams.Replace("?", "");
+                    string[] urlParam = urlParams.Split(new Char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+                    int propId = -1;
+                    int propTypeId = -1;
+                    int tabID = -1;
+                    string tmpUrlParams = "";
+                    if (urlParam.Length > 0)
+                    {
+                        for (int p = 0; p < urlParam.Length; p++)
+                        {
+                            if (!urlParam[p].ToLower().Contains("tabid="))
+                            {
+                                if (tmpUrlParams == "")
+                                    tmpUrlParams = tmpUrlParams + "?" + urlParam[p];
+                                else
+                                    tmpUrlParams = tmpUrlParams + "&" + urlParam[p];
+                            }
+                            if (urlParam[p].ToLower().StartsWith("tabid="))
+                            {
+                                tabIDParamName = urlParam[p].ToLower().Replace("tabid=", string.Empty);
+                                if (!string.IsNullOrEmpty(tabIDParamName))
+                                {
+                                    int.TryParse(tabIDParamName, out tabID);
+                                    if (tabID == -1)
+                                    {
+                                        tabIDParamName = null;
+                                    }
+                                }
+                            }
+                            else if (urlParam[p].ToLower().StartsWith(constParamPropTypeID.ToLower() + "="))
+                            {
+                                propTypeIDParamName = urlParam[p].ToLower().Replace(constParamPropTypeID.ToLower() + "=", string.Empty);
+
+                                if (!string.IsNullOrEmpty(propTypeIDParamName))
+                                {
+                                    int.TryParse(propTypeIDParamName, out propTypeId);
+                                    if (propTypeId == -1)
+                                    {
+                                        propTypeIDParamName = null;
+                                    }
+                                }
+                            }
+                            else if (urlParam[p].ToLower().StartsWith(constParamPropID.ToLower() + "="))
+                            {
+                                propIDParamName = urlParam[p].ToLower().Replace(constParamPropID.ToLower() + "=", string.Empty);
+
+                                if (!string.IsNullOrEmpty(propIDParamName))
+                                {
+                                    int.TryParse(propIDParamName, out propId);
+                                    if (propId == -1)
+                                    {
+                                        propIDParamName = null;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    var urlLink = new CategoryLinks();
+
+                    #region Fresh Route
+                    if (propIDParamName != null && propTypeIDParamName == null)
+                    {
+                        urlLink = GetPropertyValue(pageExtension, replaceChar, encodeNationalChars, propId, tabID, pDefValuesFound);
+                    }
+                    else if (propIDParamName == null && propTypeIDParamName != null)
+                    {
+                        urlLink = GetPropertyTypeName(pageExtension, replaceChar, encodeNationalChars, propTypeId, tabID, pDefValuesFound);
+                    }
+                    #endregion
+
+                    if (urlLink.UrlRewrite == "" || urlLink.Url == "")
+                    { return fRetVal; }
+
+                    string ReplaceParams = ReplaceUrlParams(urlLink.UrlRewrite, tmpUrlParams);
+
+                    #region MultiSite 
+                    portalAlias = ReturnPortalAliasByTabId(tabID);
+                    #endregion
+
+                    urlLink.UrlRewrite = urlLink.UrlRewrite + ReplaceParams.Replace("?", "&");
+                    int z = 0;
+                    while (true)
+                    {
+
+                        string UrlTemp = urlLink.Url;
+                        if (z > 0)
+                        {
+                            if (pageExtension != "")
+                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, pageExtension, "-" + z + pageExtension);
+                            else
+                                UrlTemp = UrlTemp + "-" + z;
+                        }
+                        if (!DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRules_UrlExists(UrlTemp, urlLink.UrlRewrite))
+                        {
+                            urlLink.Url = UrlTemp;
+                            break;
+                        }
+                        z++;
+                    }
+
+                    parsedUrl = portalAlias + urlLink.Url;
+                    if (convertToLowerCase(paInfo.PortalID))
+                    {
+                        urlLink.Url = urlLink.Url.ToLower();
+                        parsedUrl = parsedUrl.ToLower();
+                    }
+                    try
+                    {
+                        var cFreeUrls = new ZalneLix_PropertyAgent_FreeUrlRulesController();
+                        var nFreeUrl = new ZalneLix_PropertyAgent_FreeUrlRulesInfo();
+                        nFreeUrl.TabId = tabID;
+                        nFreeUrl.Url = urlLink.Url;
+                        nFreeUrl.UrlRewrite = portalAlias != "" ? urlLink.UrlRewrite.Replace(portalAlias, "") : urlLink.UrlRewrite;
+                        int retVal = cFreeUrls.Add(nFreeUrl);
+                        if (retVal == -1)
+                        {
+                            ZalneLix_PropertyAgent_FreeUrlRulesInfo item = cFreeUrls.GetItemByUrlRewrite(portalAlias != "" ? urlLink.UrlRewrite.Replace(portalAlias, "") : urlLink.UrlRewrite);
+                            if (item != null) parsedUrl = portalAlias + item.Url;
+                        }
+
+                    }
+                    catch (Exception ex) { throw new ApplicationException(ex.Message); }
+
+                    if (parsedUrl != "")
+                        fRetVal = true;
+                }
+                //MultiSites and others
+                else
+                {
+                    urlParams = portalAlias != "" ? urlParams.Replace("http://" + portalAlias, "") : urlParams.Replace("http://", "");
+                    string[] urlParam = urlParams.Split(new Char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                    int propId = -1;
+                    int propTypeId = -1;
+                    int tabID = -1;
+                    string tmpUrlParams = "";
+
+                    bool tabIdFound = false;
+                    int tabIdIndex = -1;
+                    int tmpUrlParamsIndex = -1;
+                    if (urlParam.Length > 0)
+                    {
+                        for (int p = 0; p < urlParam.Length; p++)
+                        {
+                            if (!tabIdFound)
+                            {
+                                tabIdFound = urlParam[p].ToLower().Contains("tabid");
+                            }
+                            if (tabIdFound && tabIdIndex == -1)
+                            {
+                                tabIdIndex = p + 1;
+                            }
+                            if (tabIdFound && !urlParam[p].ToLower().Contains("tabid"))
+                            {
+                                if (p > tabIdIndex && p > tmpUrlParamsIndex)
+                                {
+                                    if (urlParam[p].ToLower().Contains("?"))
+                                    {
+                                        string[] reUrlParam = urlParams.Split(new Char[] { '?' }, StringSplitOptions.RemoveEmptyEntries);
+
+                                        tmpUrlParams = tmpUrlParams + "&" + reUrlParam[1];
+                                    }
+                                    else if (tmpUrlParams == "")
+                                    {
+                                        if ((p + 1) < urlParam.Length)
+                                            tmpUrlParams = tmpUrlParams + "?" + urlParam[p] + "=" + urlParam[(p + 1)];
+                                    }
+                                    else if ((p + 1) < urlParam.Length)
+                                        tmpUrlParams = tmpUrlParams + "&" + urlParam[p] + "=" + urlParam[(p + 1)];
+                                    tmpUrlParamsIndex = p + 1;
+                                }
+                            }
+                            if (urlParam[p].ToLower() == "tabid")
+                            {
+                                if ((p + 1) < urlParam.Length)
+                                {
+                                    tabIDParamName = urlParam[(p + 1)];
+
+                                    if (!string.IsNullOrEmpty(tabIDParamName))
+                                    {
+                                        int.TryParse(tabIDParamName, out tabID);
+                                        if (tabID == -1)
+                                        {
+                                            tabIDParamName = null;
+                                        }
+                                    }
+                                }
+                            }
+                            else if (urlParam[p].ToLower() == constParamPropTypeID.ToLower())
+                            {
+                                if ((p + 1) < urlParam.Length)
+                                {
+                                    propTypeIDParamName = urlParam[(p + 1)];
+
+                                    if (!string.IsNullOrEmpty(propTypeIDParamName))
+                                    {
+                                        int.TryParse(propTypeIDParamName, out propTypeId);
+                                        if (propTypeId == -1)
+                                        {
+                                            propTypeIDParamName = null;
+                                        }
+                                    }
+                                }
+                            }
+                            else if (urlParam[p].ToLower() == constParamPropID.ToLower())
+                            {
+                                if ((p + 1) < urlParam.Length)
+                                {
+
+                                    propIDParamName = urlParam[(p + 1)];
+
+                                    if (!string.IsNullOrEmpty(propIDParamName))
+                                    {
+                                        int.TryParse(propIDParamName, out propId);
+                                        if (propId == -1)
+                                        {
+                                            propIDParamName = null;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    var urlLink = new CategoryLinks();
+
+                    #region Fresh Route
+                    if (propIDParamName == null && propTypeIDParamName != null)
+                    {
+                        urlLink = GetPropertyTypeName(pageExtension, replaceChar, encodeNationalChars, propTypeId, tabID, pDefValuesFound);
+                    }
+                    else if (propIDParamName != null && propTypeIDParamName == null)
+                    {
+                        urlLink = GetPropertyValue(pageExtension, replaceChar, encodeNationalChars, propId, tabID, pDefValuesFound);
+                    }
+                    #endregion
+
+                    if (urlLink.UrlRewrite == "" || urlLink.Url == "")
+                    { return fRetVal; }
+
+                    string ReplaceParams = ReplaceUrlParams(urlLink.UrlRewrite, tmpUrlParams);
+
+                    #region MultiSite 
+                    portalAlias = ReturnPortalAliasByTabId(tabID);
+                    #endregion
+
+                    urlLink.UrlRewrite = urlLink.UrlRewrite + ReplaceParams.Replace("?", "&");
+                    int z = 0;
+                    while (true)
+                    {
+
+                        string UrlTemp = urlLink.Url;
+                        if (z > 0)
+                        {
+                            if (pageExtension != "")
+                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, pageExtension, "-" + z + pageExtension);
+                            else
+                                UrlTemp = UrlTemp + "-" + z;
+                        }
+                        if (!DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRules_UrlExists(UrlTemp, urlLink.UrlRewrite))
+                        {
+                            urlLink.Url = UrlTemp;
+                            break;
+                        }
+                        z++;
+                    }
+
+                    parsedUrl = portalAlias + urlLink.Url;
+                    if (convertToLowerCase(paInfo.PortalID))
+                    {
+                        urlLink.Url = urlLink.Url.ToLower();
+                        parsedUrl = parsedUrl.ToLower();
+                    }
+                    try
+                    {
+                        var cFreeUrls = new ZalneLix_PropertyAgent_FreeUrlRulesController();
+                        var nFreeUrl = new ZalneLix_PropertyAgent_FreeUrlRulesInfo();
+                        nFreeUrl.TabId = tabID;
+                        nFreeUrl.Url = urlLink.Url;
+                        nFreeUrl.UrlRewrite = portalAlias != "" ? urlLink.UrlRewrite.Replace(portalAlias, "") : urlLink.UrlRewrite;
+                        int retVal = cFreeUrls.Add(nFreeUrl);
+                        if (retVal == -1)
+                        {
+                            ZalneLix_PropertyAgent_FreeUrlRulesInfo item = cFreeUrls.GetItemByUrlRewrite(portalAlias != "" ? urlLink.UrlRewrite.Replace(portalAlias, "") : urlLink.UrlRewrite);
+                            if (item != null) parsedUrl = portalAlias + item.Url;
+                        }
+
+                    }
+                    catch (Exception ex) { throw new ApplicationException(ex.Message); }
+                    if (parsedUrl != "")
+                        fRetVal = true;
+                }
+            }
+
+            return fRetVal;
+        }
+        private static int getTabIdFromUrl(string urlToParse, string myAlias)
+        {
+            int nRet = -1;
+            string tabIDParamName = "";
+            string urlParams = urlToParse;
+
+            //if mapped to hompage
+            if (urlParams.Contains("?") && !Regex.IsMatch(urlToParse, @"^[^?]*/TabId/(\d+)(.*)$", RegexOptions.IgnoreCase))
+            {
+                urlParams = urlParams.Substring(urlParams.IndexOf('?'), (urlParams.Length - urlParams.IndexOf('?')));
+                urlParams = urlParams.Replace("?", "");
+                string[] urlParam = urlParams.Split(new Char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+                string tmpUrlParams = "";
+                if (urlParam.Length > 0)
+                {
+                    for (int p = 0; p < urlParam.Length; p++)
+                    {
+                        if (!urlParam[p].ToLower().Contains("tabid="))
+                        {
+                            if (tmpUrlParams == "")
+                                tmpUrlParams = tmpUrlParams + "?" + urlParam[p];
+                            else
+                                tmpUrlParams = tmpUrlParams + "&" + urlParam[p];
+                        }
+                        if (urlParam[p].ToLower().StartsWith("tabid="))
+                        {
+                            tabIDParamName = urlParam[p].ToLower().Replace("tabid=", string.Empty);
+                            if (!string.IsNullOrEmpty(tabIDParamName))
+                            {
+                                int.TryParse(tabIDParamName, out nRet);
+                                if (nRet == -1)
+                                {
+                                    tabIDParamName = null;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                urlParams = myAlias != "" ? urlParams.Replace("http://" + myAlias, "") : urlParams.Replace("http://", "");
+                string[] urlParam = urlParams.Split(new Char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                string tmpUrlParams = "";
+
+                bool tabIdFound = false;
+                int tabIdIndex = -1;
+                int tmpUrlParamsIndex = -1;
+                if (urlParam.Length > 0)
+                {
+                    for (int p = 0; p < urlParam.Length; p++)
+                    {
+                        if (!tabIdFound)
+                        {
+                            tabIdFound = urlParam[p].ToLower().Contains("tabid");
+                        }
+
+                        if (tabIdFound && tabIdIndex == -1)
+                        {
+                            tabIdIndex = p + 1;
+                        }
+
+                        if (tabIdFound && !urlParam[p].ToLower().Contains("tabid"))
+                        {
+                            if (p > tabIdIndex && p > tmpUrlParamsIndex)
+                            {
+                                if (urlParam[p].ToLower().Contains("?"))
+                                {
+                                    string[] reUrlParam = urlParams.Split(new Char[] { '?' }, StringSplitOptions.RemoveEmptyEntries);
+
+                                    tmpUrlParams = tmpUrlParams + "&" + reUrlParam[1];
+                                }
+                                else if (tmpUrlParams == "")
+                                {
+                                    if ((p + 1) < urlParam.Length)
+                                        tmpUrlParams = tmpUrlParams + "?" + urlParam[p] + "=" + urlParam[(p + 1)];
+                                }
+                                else if ((p + 1) < urlParam.Length)
+                                    tmpUrlParams = tmpUrlParams + "&" + urlParam[p] + "=" + urlParam[(p + 1)];
+                                tmpUrlParamsIndex = p + 1;
+                            }
+                        }
+                        if (urlParam[p].ToLower() == "tabid")
+                        {
+                            if ((p + 1) < urlParam.Length)
+                            {
+                                tabIDParamName = urlParam[(p + 1)];
+
+                                if (!string.IsNullOrEmpty(tabIDParamName))
+                                {
+                                    int.TryParse(tabIDParamName, out nRet);
+                                    if (nRet == -1)
+                                    {
+                                        tabIDParamName = null;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return nRet;
+        }
+        private static CategoryLinks GetUserName(string pageExtension, string replaceChar, bool encodeNationalChars, int userId, int tabID)
+        {
+            var retVal = new CategoryLinks();
+
+            string urlUserName = "";
+            TabInfo tab1 = CacheUtils.GetTab(tabID);
+            string tabPath = "";
+            if (tab1 != null)
+            {
+                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
+                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+                var user = UserController.GetUser(tab1.PortalID, userId, false);
+
+                if (user != null)
+                {
+                    urlUserName = user.Username;
+                    if (urlUserName.Length > 100)
+                        urlUserName = urlUserName.Substring(0, 99);
+
+                    urlUserName = urlUserName.Replace(" ", replaceChar);
+                    urlUserName = replaceNotAllowedChars(urlUserName, replaceChar);
+                    urlUserName = PluginUtils.ReplaceIllegalCharacters(false, urlUserName, replaceChar);
+                    urlUserName = Regex.Replace(urlUserName, "\t", "/");
+                }
+            }
+
+            string urlOut = "/" + tabPath + @"/profile/" + urlUserName + pageExtension;
+
+            urlOut = ReplaceNationalCharacters(urlOut);
+            string urlIn = @"/Default.aspx?TabId=" + tabID + "&afv=profile&uid=" + userId;
+            var urlLink = new CategoryLinks();
+            urlLink.Url = urlOut;
+            urlLink.UrlRewrite = urlIn;
+            retVal = urlLink;
+            return retVal;
+        }
+        public static CategoryLinks GetPropertyTypeName(string pageExtension, string replaceChar, bool encodeNationalChars, int propTypeId, int tabID, bool pDefValuesFound)
+        {
+            var retVal = new CategoryLinks();
+
+            string urlPropType = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyTypeName(propTypeId);
+            if (urlPropType.Length > 100)
+                urlPropType = urlPropType.Substring(0, 99);
+
+            urlPropType = urlPropType.Replace(" ", replaceChar);
+            urlPropType = replaceNotAllowedChars(urlPropType, replaceChar);
+            urlPropType = PluginUtils.ReplaceIllegalCharacters(false, urlPropType, replaceChar);
+            urlPropType = Regex.Replace(urlPropType, "\t", "/");
+            string tabPath = "";
+
+            TabInfo tab1 = CacheUtils.GetTab(tabID);
+            if (tab1 != null)
+            {
+                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
+                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+            }
+            string urlOut = "/" + tabPath + @"/" + urlPropType + pageExtension;
+
+            urlOut = ReplaceNationalCharacters(urlOut);
+
+            string SEOAgentType = CacheUtils.ReturnSEOAgentTypeByTabId(tabID);
+            string SEOPropertyID = CacheUtils.ReturnSEOPropertyIDByTabId(tabID);
+            string SEOPropertyTypeID = CacheUtils.ReturnSEOPropertyTypeIDByTabId(tabID);
+
+            if (pDefValuesFound)
+            {
+                SEOAgentType = Consts._c_SEOAgentType_DefValue;
+                SEOPropertyID = Consts._c_SEOPropertyID_DefValue;
+                SEOPropertyTypeID = Consts._c_SEOPropertyTypeID_DefValue;
+            }
+            string urlIn = @"/Default.aspx?TabId=" + tabID + "&" + SEOAgentType + "=ViewType&" + SEOPropertyTypeID + "=" + propTypeId;
+            var urlLink = new CategoryLinks();
+            urlLink.Url = urlOut;
+            urlLink.UrlRewrite = urlIn;
+            retVal = urlLink;
+            return retVal;
+        }
+        public static CategoryLinks GetPropertyValue(string pageExtension, string replaceChar, bool encodeNationalChars, int propId, int tabID, bool pDefValuesFound)
+        {
+            var ti = CacheUtils.GetTab(tabID);
+            int portalId = -1;
+            if (ti != null)
+            {
+                portalId = ti.PortalID;
+            }
+            string fieldIdFormula = CacheUtils.GetModuleSettings(Consts._c_ZALNELIX_PropertyAgent_DefaultCustomField, "-1", portalId);
+            var retVal = new CategoryLinks();
+            string urlPropValue = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyValue(propId, System.Convert.ToInt32(fieldIdFormula));
+            if (string.IsNullOrEmpty(urlPropValue))
+            {
+                urlPropValue = propId.ToString();
+            };
+            if (urlPropValue.Length > 100)
+                urlPropValue = urlPropValue.Substring(0, 99);
+
+            urlPropValue = urlPropValue.Replace(" ", replaceChar);
+            urlPropValue = replaceNotAllowedChars(urlPropValue, replaceChar);
+            urlPropValue = PluginUtils.ReplaceIllegalCharacters(false, urlPropValue, replaceChar);
+            urlPropValue = Regex.Replace(urlPropValue, "\t", "/");
+            string tabPath = "";
+            if (ti != null)
+            {
+                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(ti, replaceChar);
+                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+            }
+            string urlOut = "/" + tabPath + "/" + urlPropValue + pageExtension;
+
+            urlOut = ReplaceNationalCharacters(urlOut);
+
+            string SEOAgentType = CacheUtils.ReturnSEOAgentTypeByTabId(tabID);
+            string SEOPropertyID = CacheUtils.ReturnSEOPropertyIDByTabId(tabID);
+            string SEOPropertyTypeID = CacheUtils.ReturnSEOPropertyTypeIDByTabId(tabID);
+
+            if (pDefValuesFound)
+            {
+                SEOAgentType = Consts._c_SEOAgentType_DefValue;
+                SEOPropertyID = Consts._c_SEOPropertyID_DefValue;
+                SEOPropertyTypeID = Consts._c_SEOPropertyTypeID_DefValue;
+            }
+            string urlIn = @"/Default.aspx?TabId=" + tabID + "&" + SEOAgentType + "=View&" + SEOPropertyID + "=" + propId;
+            var urlLink = new CategoryLinks();
+            urlLink.Url = urlOut;
+            urlLink.UrlRewrite = urlIn;
+            retVal = urlLink;
+            return retVal;
+        }
+        public static CategoryLinks GetCBTabPath(string pageExtension, string replaceChar, bool encodeNationalChars, int tabID, string txtSearch)
+        {
+            var retVal = new CategoryLinks();
+            var urlLink = new CategoryLinks();
+            TabController tabController = new TabController();
+            TabInfo pages = tabController.GetTab(tabID);
+
+            if (pages != null)
+            {
+                string tabName = PluginUtils.ReturnTabPathUsingReplaceChar(pages, replaceChar);
+
+                tabName = replaceNotAllowedChars(tabName, replaceChar);
+                tabName = tabName.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+
+                tabName = PluginUtils.ReplaceIllegalCharacters(false, tabName, replaceChar);
+                if (!string.IsNullOrEmpty(txtSearch))
+                {
+                    txtSearch = PluginUtils.ReplaceIllegalCharacters(false, txtSearch, replaceChar);
+                    tabName = tabName + "-" + txtSearch;
+                }
+                string url = "/" + tabName + pageExtension;
+                if (encodeNationalChars)
+                {
+                    url = PluginUtils.ReplaceNationalCharacters(url);
+                }
+                string urlIn = @"/Default.aspx?TabId=" + tabID;
+                urlLink.Url = url;
+                urlLink.UrlRewrite = urlIn;
+                retVal = urlLink;
+            }
+
+            return retVal;
+        }
+        public static string ReplaceUrlParams(string pUrl, string pUrlParams)
+        {
+            string retVal = pUrlParams;
+            string[] urls = pUrlParams.Replace("?", "").Split('&');
+            foreach (string urlItem in urls)
+            {
+                if (urlItem != "")
+                {
+                    string tempUrl = Regex.Escape(urlItem);
+                    if (Regex.IsMatch(pUrl, tempUrl, RegexOptions.IgnoreCase))
+                    {
+                        retVal = Regex.Replace(retVal, "&" + tempUrl, "", RegexOptions.IgnoreCase);
+                        if (Regex.IsMatch(retVal, tempUrl, RegexOptions.IgnoreCase))
+                        {
+                            retVal = Regex.Replace(retVal, "\\?" + tempUrl, "", RegexOptions.IgnoreCase);
+                        }
+                    }
+                }
+            }
+            return retVal;
+        }
+        private static string replaceNotAllowedChars(string input, string replaceChar)
+        {
+            input = Regex.Replace(input, "`", "");
+            input = Regex.Replace(input, @"\.", "");
+            input = Regex.Replace(input, "\\(", "");
+            input = Regex.Replace(input, "\\)", "");
+            input = Regex.Replace(input, @"\*", "");
+            return Regex.Replace(Regex.Replace(input.Replace("[L]", "").Replace("Log Viewer", "Event Viewer").Replace(" ", replaceChar), "([\\´\\!\\:\\;\\'\\`\\%\\\"])", ""), "([\\´\\&\\$\\+\\,\\/\\=\\?\\@\\~\\#\\<\\>\\\\\\.\\\\*])", replaceChar);
+        }
+        private static bool convertToLowerCase(int pPortalId)
+        {
+            return System.Convert.ToBoolean(CacheUtils.GetModuleSettings(Consts._c_ZALNELIX_PropertyAgent_CONVERT_UPPER_TO_LOWER, true.ToString(), pPortalId));
+        }
+    }
+}
