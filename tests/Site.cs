@@ -87,6 +87,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
             }
             catch (Exception ex)
             {
+                // only a plain exception is sure to cross back to the test's application domain
                 throw new Exception(ex.ToString());
             }
         }
