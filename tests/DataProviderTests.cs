@@ -8,7 +8,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
 {
     public class DataProviderTests
     {
-        private static ZalneLix_PropertyAgent_FreeUrlRulesInfo Rule(string url, string urlRewrite)
+        internal static ZalneLix_PropertyAgent_FreeUrlRulesInfo Rule(string url, string urlRewrite)
         {
             ZalneLix_PropertyAgent_FreeUrlRulesInfo rule = new ZalneLix_PropertyAgent_FreeUrlRulesInfo();
             rule.Url = url;

@@ -32,10 +32,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
             Site.Host.Run(() =>
             {
                 ZalneLix_PropertyAgent_FreeUrlRulesController rules = new ZalneLix_PropertyAgent_FreeUrlRulesController();
-                ZalneLix_PropertyAgent_FreeUrlRulesInfo rule = new ZalneLix_PropertyAgent_FreeUrlRulesInfo();
-                rule.Url = "/homes/for-sale/lake-view.aspx";
-                rule.UrlRewrite = "/Default.aspx?" + Query;
-                rules.Add(rule);
+                rules.Add(DataProviderTests.Rule("/homes/for-sale/lake-view.aspx", "/Default.aspx?" + Query));
 
                 string page = Site.Request(Query, null);
                 Assert.Contains("<option value=\"-1\">&lt;Not selected&gt;</option>", page);
