@@ -49,6 +49,9 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 Assert.Equal(701, rule.TabId);
 
                 Assert.Equal("seoup.test/homes/for-sale/lake-view-1.aspx", Out(PropertyView + "702"));
+
+                Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (704, 71, REPEAT('a', 101))");
+                Assert.Equal("seoup.test/homes/for-sale/" + new string('a', 100) + ".aspx", Out(PropertyView + "704"));
             });
         }
 
@@ -112,6 +115,13 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 Assert.Equal("~//Default.aspx?TabId=701&agentType=View&PropertyID=701", In("seoup.test/homes/for-sale/lake-view.aspx"));
                 Assert.Equal("", In("seoup.test/homes/for-sale/unknown.aspx"));
                 Assert.Equal("", In("seoup.test/WebResource.axd"));
+
+                Site.Sql("REPLACE INTO dbo.PortalAlias VALUES (72, 7, 'www.jsimmo.test')");
+                Assert.Equal("~//Default.aspx?TabId=701&agentType=View&PropertyID=701", In("www.jsimmo.test/homes/for-sale/lake-view.aspx"));
+                Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (705, 71, 'Seoup Test Lodge')");
+                Out(PropertyView + "705");
+                Assert.Equal("~//Default.aspx?TabId=701&agentType=View&PropertyID=705", In("seoup.test/homes/for-sale/seoup-test-lodge.aspx"));
+                Assert.Equal("", In("127.0.0.1/a(b.png"));
             });
         }
 
@@ -125,6 +135,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 CategoryLinks link = PluginUtils.GetCBTabPath(".aspx", "-", true, 701, "");
                 Assert.Equal("/Homes-For-Sale.aspx", link.Url);
                 Assert.Equal("/Default.aspx?TabId=701", link.UrlRewrite);
+                Assert.Equal("/Homes+For+Sale.aspx", PluginUtils.GetCBTabPath(".aspx", "+", true, 701, "").Url);
             });
         }
     }

@@ -54,7 +54,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                 httpStatus = 200;
                 parsedUrl = "";
 
-                if (urlToParse == "/" || Regex.IsMatch(urlToParse, ".axd", RegexOptions.IgnoreCase) || Regex.IsMatch(urlToParse, ".js", RegexOptions.IgnoreCase))
+                if (urlToParse == "/" || Regex.IsMatch(urlToParse, @"\.axd$", RegexOptions.IgnoreCase) || Regex.IsMatch(urlToParse, @"\.js$", RegexOptions.IgnoreCase))
                 {
                     return false;
                 }
@@ -101,7 +101,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                 string newString;
                 //Try to find defined parameter
                 if (retString != "")
-                    newString = Regex.Replace(urlToParse, retString, "");
+                    newString = Regex.Replace(urlToParse, Regex.Escape(retString), "");
                 else
                     newString = urlToParse;
 

@@ -23,7 +23,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 tabName = Regex.Replace(tabName, "[" + replaceWith + "]+", replaceWith);
             }
 
-            tabName = Regex.Replace(tabName, "^" + replaceWith, "");
+            tabName = Regex.Replace(tabName, "^" + Regex.Escape(replaceWith), "");
 
             if (replaceWith == "+")
                 replaceWith = @"\+";
@@ -586,7 +586,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 {
                     urlUserName = user.Username;
                     if (urlUserName.Length > 100)
-                        urlUserName = urlUserName.Substring(0, 99);
+                        urlUserName = urlUserName.Substring(0, 100);
 
                     urlUserName = urlUserName.Replace(" ", replaceChar);
                     urlUserName = replaceNotAllowedChars(urlUserName, replaceChar);
@@ -611,7 +611,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
 
             string urlPropType = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyTypeName(propTypeId);
             if (urlPropType.Length > 100)
-                urlPropType = urlPropType.Substring(0, 99);
+                urlPropType = urlPropType.Substring(0, 100);
 
             urlPropType = urlPropType.Replace(" ", replaceChar);
             urlPropType = replaceNotAllowedChars(urlPropType, replaceChar);
@@ -662,7 +662,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 urlPropValue = propId.ToString();
             };
             if (urlPropValue.Length > 100)
-                urlPropValue = urlPropValue.Substring(0, 99);
+                urlPropValue = urlPropValue.Substring(0, 100);
 
             urlPropValue = urlPropValue.Replace(" ", replaceChar);
             urlPropValue = replaceNotAllowedChars(urlPropValue, replaceChar);
