@@ -72,7 +72,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                     returnValue = false;
                 }
 
-                string[] retVal = urlToParse.Split(Convert.ToChar("/"));
+                string[] retVal = urlToParse.Split('/');
                 PortalAliasInfo portalAlias = null;
                 string retString = "";
 

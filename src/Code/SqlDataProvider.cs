@@ -115,7 +115,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
 
         public override IDataReader ZalneLix_PropertyAgent_FreeUrlRulesGet(int CatRuleId)
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRulesGet", CatRuleId);
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRulesGet", CatRuleId);
         }
 
         public override int ZalneLix_PropertyAgent_FreeUrlRulesCountAll()
@@ -125,7 +125,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
 
         public override IDataReader ZalneLix_PropertyAgent_FreeUrlRulesGetAll()
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRulesGetAll");
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRulesGetAll");
         }
 
         public override void ZalneLix_PropertyAgent_FreeUrlRulesDeleteAll()
@@ -135,17 +135,17 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
 
         public override IDataReader ZalneLix_PropertyAgent_FreeUrlRules_GetByUrlRewrite(string UrlRewrite)
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRules_GetByUrlRewrite", UrlRewrite);
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRules_GetByUrlRewrite", UrlRewrite);
         }
 
         public override IDataReader ZalneLix_PropertyAgent_FreeUrlRules_GetByUrl(string Url)
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRules_GetByUrl", Url);
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_FreeUrlRules_GetByUrl", Url);
         }
 
         public override IDataReader ZalneLix_PropertyAgent_GetDomainAliasByTabID(int tabId)
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetDomainAliasByTabID", tabId);
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetDomainAliasByTabID", tabId);
         }
 
         public override bool ZalneLix_PropertyAgent_FreeUrlRules_UrlExists(string pUrl, string pUrlRewrite)
@@ -180,18 +180,18 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
 
         public override System.Data.IDataReader ZalneLix_PropertyAgent_GetDomainAliasByTabs()
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetDomainAliasByTabs");
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetDomainAliasByTabs");
         }
 
         public override System.Data.IDataReader ZalneLix_PropertyAgent_GetSettingsByTabs(string pSettingName)
         {
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetSettingsByTabs", pSettingName);
+            return SqlHelper.ExecuteReader(ConnectionString, DatabaseOwner + ObjectQualifier + "ZalneLix_PropertyAgent_GetSettingsByTabs", pSettingName);
         }
 
         public override IDataReader ZalneLix_PropertyAgent_GetCustomFieldsList()
         {
             string sql = string.Format("select CustomFieldID, Name from {0}Ventrian_PropertyAgent_CustomField", DatabaseOwner + ObjectQualifier);
-            return (IDataReader)SqlHelper.ExecuteReader(ConnectionString, CommandType.Text, sql);
+            return SqlHelper.ExecuteReader(ConnectionString, CommandType.Text, sql);
         }
 
         #endregion

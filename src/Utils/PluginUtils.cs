@@ -118,7 +118,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             string urlAlias = urlToParse.Replace("http://", "");
 
             //get alias from urlParse
-            string[] urlParse = urlAlias.Split(Convert.ToChar("/"));
+            string[] urlParse = urlAlias.Split('/');
             if (urlParse.Length > 0)
             {
                 foreach (string domainPart in urlParse)
@@ -579,7 +579,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             if (tab1 != null)
             {
                 tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
-                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+                tabPath = tabPath.Replace("//", "/").TrimStart('/');
                 var user = UserController.GetUser(tab1.PortalID, userId, false);
 
                 if (user != null)
@@ -623,7 +623,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             if (tab1 != null)
             {
                 tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
-                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+                tabPath = tabPath.Replace("//", "/").TrimStart('/');
             }
             string urlOut = "/" + tabPath + @"/" + urlPropType + pageExtension;
 
@@ -672,7 +672,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             if (ti != null)
             {
                 tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(ti, replaceChar);
-                tabPath = tabPath.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+                tabPath = tabPath.Replace("//", "/").TrimStart('/');
             }
             string urlOut = "/" + tabPath + "/" + urlPropValue + pageExtension;
 
@@ -707,7 +707,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 string tabName = PluginUtils.ReturnTabPathUsingReplaceChar(pages, replaceChar);
 
                 tabName = replaceNotAllowedChars(tabName, replaceChar);
-                tabName = tabName.Replace("//", "/").TrimStart(System.Convert.ToChar("/"));
+                tabName = tabName.Replace("//", "/").TrimStart('/');
 
                 tabName = PluginUtils.ReplaceIllegalCharacters(false, tabName, replaceChar);
                 if (!string.IsNullOrEmpty(txtSearch))

@@ -19,7 +19,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
         /// <returns>An integer value indicating the primary id value of the new record</returns>
         public int Add(ZalneLix_PropertyAgent_FreeUrlRulesInfo zalneLixCBFreeUrlRules)
         {
-            return Convert.ToInt32(DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRulesAdd(zalneLixCBFreeUrlRules.Url, zalneLixCBFreeUrlRules.UrlRewrite, zalneLixCBFreeUrlRules.TabId));
+            return DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRulesAdd(zalneLixCBFreeUrlRules.Url, zalneLixCBFreeUrlRules.UrlRewrite, zalneLixCBFreeUrlRules.TabId);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Data
         /// <returns>An integer value representing the total record count</returns>
         public int CountAll()
         {
-            return Convert.ToInt32(DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRulesCountAll());
+            return DataProvider.Instance().ZalneLix_PropertyAgent_FreeUrlRulesCountAll();
         }
 
         /// <summary>
