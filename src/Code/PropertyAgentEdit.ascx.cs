@@ -90,7 +90,6 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                     loadSettings();
             }
 
-            string buttonName = Request.Form["buttonName"];
             if (!IsPostBack)
             {
                 loadSettings();                

@@ -26,9 +26,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                 return false;
             }
 
-            bool returnValue = PluginUtils.ParseFreeUrlEx(urlToParse, out parsedUrl, pageExtension, replaceChar, encodeNationalChars);
-
-            return returnValue;
+            return PluginUtils.ParseFreeUrlEx(urlToParse, out parsedUrl, pageExtension, replaceChar, encodeNationalChars);
         }
 
         public bool Enable42x(string pageExtension, string replaceChar, bool encodeNationalChars, ref string exceptionMsg)

@@ -150,8 +150,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
 
             //Default values not found?
             bool pDefValuesFound = System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropTypeID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "ViewType", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
-                                || System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "View", System.Text.RegularExpressions.RegexOptions.IgnoreCase)
-                                ? true : false;
+                                || System.Text.RegularExpressions.Regex.IsMatch(urlToParse, constParamPropID, System.Text.RegularExpressions.RegexOptions.IgnoreCase) & System.Text.RegularExpressions.Regex.IsMatch(urlToParse, "View", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             if (!pDefValuesFound)
             {
@@ -571,8 +570,6 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
         }
         private static CategoryLinks GetUserName(string pageExtension, string replaceChar, bool encodeNationalChars, int userId, int tabID)
         {
-            var retVal = new CategoryLinks();
-
             string urlUserName = "";
             TabInfo tab1 = CacheUtils.GetTab(tabID);
             string tabPath = "";
@@ -602,13 +599,10 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             var urlLink = new CategoryLinks();
             urlLink.Url = urlOut;
             urlLink.UrlRewrite = urlIn;
-            retVal = urlLink;
-            return retVal;
+            return urlLink;
         }
         public static CategoryLinks GetPropertyTypeName(string pageExtension, string replaceChar, bool encodeNationalChars, int propTypeId, int tabID, bool pDefValuesFound)
         {
-            var retVal = new CategoryLinks();
-
             string urlPropType = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyTypeName(propTypeId);
             if (urlPropType.Length > 100)
                 urlPropType = urlPropType.Substring(0, 100);
@@ -643,8 +637,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             var urlLink = new CategoryLinks();
             urlLink.Url = urlOut;
             urlLink.UrlRewrite = urlIn;
-            retVal = urlLink;
-            return retVal;
+            return urlLink;
         }
         public static CategoryLinks GetPropertyValue(string pageExtension, string replaceChar, bool encodeNationalChars, int propId, int tabID, bool pDefValuesFound)
         {
@@ -655,12 +648,11 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 portalId = ti.PortalID;
             }
             string fieldIdFormula = CacheUtils.GetModuleSettings(Consts._c_ZALNELIX_PropertyAgent_DefaultCustomField, "-1", portalId);
-            var retVal = new CategoryLinks();
             string urlPropValue = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyValue(propId, System.Convert.ToInt32(fieldIdFormula));
             if (string.IsNullOrEmpty(urlPropValue))
             {
                 urlPropValue = propId.ToString();
-            };
+            }
             if (urlPropValue.Length > 100)
                 urlPropValue = urlPropValue.Substring(0, 100);
 
@@ -692,12 +684,10 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             var urlLink = new CategoryLinks();
             urlLink.Url = urlOut;
             urlLink.UrlRewrite = urlIn;
-            retVal = urlLink;
-            return retVal;
+            return urlLink;
         }
         public static CategoryLinks GetCBTabPath(string pageExtension, string replaceChar, bool encodeNationalChars, int tabID, string txtSearch)
         {
-            var retVal = new CategoryLinks();
             var urlLink = new CategoryLinks();
             TabController tabController = new TabController();
             TabInfo pages = tabController.GetTab(tabID);
@@ -723,10 +713,9 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                 string urlIn = @"/Default.aspx?TabId=" + tabID;
                 urlLink.Url = url;
                 urlLink.UrlRewrite = urlIn;
-                retVal = urlLink;
             }
 
-            return retVal;
+            return urlLink;
         }
         public static string ReplaceUrlParams(string pUrl, string pUrlParams)
         {
