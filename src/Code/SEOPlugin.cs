@@ -70,46 +70,46 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                     returnValue = false;
                 }
 
-                string[] retVal = urlToParse.Split('/');
+                string[] urlParts = urlToParse.Split('/');
                 PortalAliasInfo portalAlias = null;
-                string retString = "";
+                string httpAlias = "";
 
-                if (retVal.Length > 0)
+                if (urlParts.Length > 0)
                 {
-                    foreach (string s in retVal)
+                    foreach (string s in urlParts)
                     {
-                        if (retString == "")
-                            retString = s;
+                        if (httpAlias == "")
+                            httpAlias = s;
                         else
-                            retString = retString + "/" + s;
+                            httpAlias = httpAlias + "/" + s;
 
                         if (portalAlias == null)
-                            portalAlias = PortalSettings.GetPortalAliasInfo(retString);
+                            portalAlias = PortalSettings.GetPortalAliasInfo(httpAlias);
                         else
                         {
-                            PortalAliasInfo paInfo = PortalSettings.GetPortalAliasInfo(retString);
+                            PortalAliasInfo paInfo = PortalSettings.GetPortalAliasInfo(httpAlias);
                             if (paInfo != null)
                                 break;
                             else
-                                retString = retString.Replace("/" + s, "");
+                                httpAlias = httpAlias.Replace("/" + s, "");
                         }
                     }
                 }
 
-                string newString;
+                string urlWithoutAlias;
                 //Try to find defined parameter
-                if (retString != "")
-                    newString = Regex.Replace(urlToParse, Regex.Escape(retString), "");
+                if (httpAlias != "")
+                    urlWithoutAlias = Regex.Replace(urlToParse, Regex.Escape(httpAlias), "");
                 else
-                    newString = urlToParse;
+                    urlWithoutAlias = urlToParse;
 
-                if (newString == "/")
+                if (urlWithoutAlias == "/")
                     return false;
 
                 ZalneLix_PropertyAgent_FreeUrlRulesController ctrFreeUrlRules = new ZalneLix_PropertyAgent_FreeUrlRulesController();
-                ZalneLix_PropertyAgent_FreeUrlRulesInfo infFreeUrlRules = ctrFreeUrlRules.GetItemByUrl(newString + sendTo);
+                ZalneLix_PropertyAgent_FreeUrlRulesInfo infFreeUrlRules = ctrFreeUrlRules.GetItemByUrl(urlWithoutAlias + sendTo);
                 if (infFreeUrlRules == null)
-                    infFreeUrlRules = ctrFreeUrlRules.GetItemByUrl(newString);
+                    infFreeUrlRules = ctrFreeUrlRules.GetItemByUrl(urlWithoutAlias);
 
                 if (infFreeUrlRules != null)
                 {

@@ -108,9 +108,9 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             string constParamPropTypeID = "";
 
             string urlParams = null;
-            string propTypeIDParamName = null;
-            string propIDParamName = null;
-            string tabIDParamName = null;
+            string propTypeIDParamValue = null;
+            string propIDParamValue = null;
+            string tabIDParamValue = null;
 
             string portalAlias = "";
 
@@ -189,39 +189,39 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                             }
                             if (urlParam[p].ToLower().StartsWith("tabid="))
                             {
-                                tabIDParamName = urlParam[p].ToLower().Replace("tabid=", string.Empty);
-                                if (!string.IsNullOrEmpty(tabIDParamName))
+                                tabIDParamValue = urlParam[p].ToLower().Replace("tabid=", string.Empty);
+                                if (!string.IsNullOrEmpty(tabIDParamValue))
                                 {
-                                    int.TryParse(tabIDParamName, out tabID);
+                                    int.TryParse(tabIDParamValue, out tabID);
                                     if (tabID == -1)
                                     {
-                                        tabIDParamName = null;
+                                        tabIDParamValue = null;
                                     }
                                 }
                             }
                             else if (urlParam[p].ToLower().StartsWith(constParamPropTypeID.ToLower() + "="))
                             {
-                                propTypeIDParamName = urlParam[p].ToLower().Replace(constParamPropTypeID.ToLower() + "=", string.Empty);
+                                propTypeIDParamValue = urlParam[p].ToLower().Replace(constParamPropTypeID.ToLower() + "=", string.Empty);
 
-                                if (!string.IsNullOrEmpty(propTypeIDParamName))
+                                if (!string.IsNullOrEmpty(propTypeIDParamValue))
                                 {
-                                    int.TryParse(propTypeIDParamName, out propTypeId);
+                                    int.TryParse(propTypeIDParamValue, out propTypeId);
                                     if (propTypeId == -1)
                                     {
-                                        propTypeIDParamName = null;
+                                        propTypeIDParamValue = null;
                                     }
                                 }
                             }
                             else if (urlParam[p].ToLower().StartsWith(constParamPropID.ToLower() + "="))
                             {
-                                propIDParamName = urlParam[p].ToLower().Replace(constParamPropID.ToLower() + "=", string.Empty);
+                                propIDParamValue = urlParam[p].ToLower().Replace(constParamPropID.ToLower() + "=", string.Empty);
 
-                                if (!string.IsNullOrEmpty(propIDParamName))
+                                if (!string.IsNullOrEmpty(propIDParamValue))
                                 {
-                                    int.TryParse(propIDParamName, out propId);
+                                    int.TryParse(propIDParamValue, out propId);
                                     if (propId == -1)
                                     {
-                                        propIDParamName = null;
+                                        propIDParamValue = null;
                                     }
                                 }
                             }
@@ -230,11 +230,11 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                     var urlLink = new CategoryLinks();
 
                     #region Fresh Route
-                    if (propIDParamName != null && propTypeIDParamName == null)
+                    if (propIDParamValue != null && propTypeIDParamValue == null)
                     {
                         urlLink = GetPropertyValue(pageExtension, replaceChar, encodeNationalChars, propId, tabID, pDefValuesFound);
                     }
-                    else if (propIDParamName == null && propTypeIDParamName != null)
+                    else if (propIDParamValue == null && propTypeIDParamValue != null)
                     {
                         urlLink = GetPropertyTypeName(pageExtension, replaceChar, encodeNationalChars, propTypeId, tabID, pDefValuesFound);
                     }
@@ -345,14 +345,14 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                             {
                                 if ((p + 1) < urlParam.Length)
                                 {
-                                    tabIDParamName = urlParam[(p + 1)];
+                                    tabIDParamValue = urlParam[(p + 1)];
 
-                                    if (!string.IsNullOrEmpty(tabIDParamName))
+                                    if (!string.IsNullOrEmpty(tabIDParamValue))
                                     {
-                                        int.TryParse(tabIDParamName, out tabID);
+                                        int.TryParse(tabIDParamValue, out tabID);
                                         if (tabID == -1)
                                         {
-                                            tabIDParamName = null;
+                                            tabIDParamValue = null;
                                         }
                                     }
                                 }
@@ -361,14 +361,14 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                             {
                                 if ((p + 1) < urlParam.Length)
                                 {
-                                    propTypeIDParamName = urlParam[(p + 1)];
+                                    propTypeIDParamValue = urlParam[(p + 1)];
 
-                                    if (!string.IsNullOrEmpty(propTypeIDParamName))
+                                    if (!string.IsNullOrEmpty(propTypeIDParamValue))
                                     {
-                                        int.TryParse(propTypeIDParamName, out propTypeId);
+                                        int.TryParse(propTypeIDParamValue, out propTypeId);
                                         if (propTypeId == -1)
                                         {
-                                            propTypeIDParamName = null;
+                                            propTypeIDParamValue = null;
                                         }
                                     }
                                 }
@@ -378,14 +378,14 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                                 if ((p + 1) < urlParam.Length)
                                 {
 
-                                    propIDParamName = urlParam[(p + 1)];
+                                    propIDParamValue = urlParam[(p + 1)];
 
-                                    if (!string.IsNullOrEmpty(propIDParamName))
+                                    if (!string.IsNullOrEmpty(propIDParamValue))
                                     {
-                                        int.TryParse(propIDParamName, out propId);
+                                        int.TryParse(propIDParamValue, out propId);
                                         if (propId == -1)
                                         {
-                                            propIDParamName = null;
+                                            propIDParamValue = null;
                                         }
                                     }
                                 }
@@ -395,11 +395,11 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                     var urlLink = new CategoryLinks();
 
                     #region Fresh Route
-                    if (propIDParamName == null && propTypeIDParamName != null)
+                    if (propIDParamValue == null && propTypeIDParamValue != null)
                     {
                         urlLink = GetPropertyTypeName(pageExtension, replaceChar, encodeNationalChars, propTypeId, tabID, pDefValuesFound);
                     }
-                    else if (propIDParamName != null && propTypeIDParamName == null)
+                    else if (propIDParamValue != null && propTypeIDParamValue == null)
                     {
                         urlLink = GetPropertyValue(pageExtension, replaceChar, encodeNationalChars, propId, tabID, pDefValuesFound);
                     }
@@ -467,7 +467,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
         private static int getTabIdFromUrl(string urlToParse, string myAlias)
         {
             int nRet = -1;
-            string tabIDParamName = "";
+            string tabIDParamValue = "";
             string urlParams = urlToParse;
 
             //if mapped to hompage
@@ -490,13 +490,13 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                         }
                         if (urlParam[p].ToLower().StartsWith("tabid="))
                         {
-                            tabIDParamName = urlParam[p].ToLower().Replace("tabid=", string.Empty);
-                            if (!string.IsNullOrEmpty(tabIDParamName))
+                            tabIDParamValue = urlParam[p].ToLower().Replace("tabid=", string.Empty);
+                            if (!string.IsNullOrEmpty(tabIDParamValue))
                             {
-                                int.TryParse(tabIDParamName, out nRet);
+                                int.TryParse(tabIDParamValue, out nRet);
                                 if (nRet == -1)
                                 {
-                                    tabIDParamName = null;
+                                    tabIDParamValue = null;
                                 }
                             }
                         }
@@ -550,14 +550,14 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                         {
                             if ((p + 1) < urlParam.Length)
                             {
-                                tabIDParamName = urlParam[(p + 1)];
+                                tabIDParamValue = urlParam[(p + 1)];
 
-                                if (!string.IsNullOrEmpty(tabIDParamName))
+                                if (!string.IsNullOrEmpty(tabIDParamValue))
                                 {
-                                    int.TryParse(tabIDParamName, out nRet);
+                                    int.TryParse(tabIDParamValue, out nRet);
                                     if (nRet == -1)
                                     {
-                                        tabIDParamName = null;
+                                        tabIDParamValue = null;
                                     }
                                 }
                             }
@@ -571,13 +571,13 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
         private static CategoryLinks GetUserName(string pageExtension, string replaceChar, bool encodeNationalChars, int userId, int tabID)
         {
             string urlUserName = "";
-            TabInfo tab1 = CacheUtils.GetTab(tabID);
+            TabInfo tab = CacheUtils.GetTab(tabID);
             string tabPath = "";
-            if (tab1 != null)
+            if (tab != null)
             {
-                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
+                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab, replaceChar);
                 tabPath = tabPath.Replace("//", "/").TrimStart('/');
-                var user = UserController.GetUser(tab1.PortalID, userId, false);
+                var user = UserController.GetUser(tab.PortalID, userId, false);
 
                 if (user != null)
                 {
@@ -613,10 +613,10 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             urlPropType = Regex.Replace(urlPropType, "\t", "/");
             string tabPath = "";
 
-            TabInfo tab1 = CacheUtils.GetTab(tabID);
-            if (tab1 != null)
+            TabInfo tab = CacheUtils.GetTab(tabID);
+            if (tab != null)
             {
-                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab1, replaceChar);
+                tabPath = PluginUtils.ReturnTabPathUsingReplaceChar(tab, replaceChar);
                 tabPath = tabPath.Replace("//", "/").TrimStart('/');
             }
             string urlOut = "/" + tabPath + @"/" + urlPropType + pageExtension;
@@ -647,8 +647,8 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             {
                 portalId = ti.PortalID;
             }
-            string fieldIdFormula = CacheUtils.GetModuleSettings(Consts._c_ZALNELIX_PropertyAgent_DefaultCustomField, "-1", portalId);
-            string urlPropValue = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyValue(propId, System.Convert.ToInt32(fieldIdFormula));
+            string defaultCustomFieldId = CacheUtils.GetModuleSettings(Consts._c_ZALNELIX_PropertyAgent_DefaultCustomField, "-1", portalId);
+            string urlPropValue = DataProvider.Instance().ZalneLix_PropertyAgent_GetPropertyValue(propId, System.Convert.ToInt32(defaultCustomFieldId));
             if (string.IsNullOrEmpty(urlPropValue))
             {
                 urlPropValue = propId.ToString();
@@ -690,11 +690,11 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
         {
             var urlLink = new CategoryLinks();
             TabController tabController = new TabController();
-            TabInfo pages = tabController.GetTab(tabID);
+            TabInfo tab = tabController.GetTab(tabID);
 
-            if (pages != null)
+            if (tab != null)
             {
-                string tabName = PluginUtils.ReturnTabPathUsingReplaceChar(pages, replaceChar);
+                string tabName = PluginUtils.ReturnTabPathUsingReplaceChar(tab, replaceChar);
 
                 tabName = replaceNotAllowedChars(tabName, replaceChar);
                 tabName = tabName.Replace("//", "/").TrimStart('/');
