@@ -49,6 +49,9 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 Assert.Equal(701, rule.TabId);
 
                 Assert.Equal("seoup.test/homes/for-sale/lake-view-1.aspx", Out(PropertyView + "702"));
+                Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (706, 71, 'Loft aspx'), (707, 71, 'Loft aspx')");
+                Out(PropertyView + "706");
+                Assert.Equal("seoup.test/homes/for-sale/loft-aspx-1.aspx", Out(PropertyView + "707"));
 
                 Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (704, 71, REPEAT('a', 101))");
                 Assert.Equal("seoup.test/homes/for-sale/" + new string('a', 100) + ".aspx", Out(PropertyView + "704"));
@@ -76,12 +79,16 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
         }
 
         [Fact]
-        public void LowerCaseSettingFalseKeepsTheCaseAndNationalCharactersAreReplaced()
+        public void LowerCaseSettingFalseKeepsTheCaseAndNationalCharactersAreReplacedWhenAsked()
         {
             Site.Host.Run(() =>
             {
                 Site.Sql("INSERT INTO dbo.ModuleSettings VALUES (7001, 'ZALNELIX_PropertyAgent_CONVERT_UPPER_TO_LOWER', 'False')");
                 Assert.Equal("seoup.test/Homes/For-Sale/Zuerich-Loft.aspx", Out(PropertyView + "703"));
+                Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (706, 71, 'Genève Loft')");
+                string parsedUrl;
+                new SEOPlugin().ParseUrl42x(PropertyView + "706", out parsedUrl, ".aspx", "-", false);
+                Assert.Equal("seoup.test/Homes/For-Sale/Genève-Loft.aspx", parsedUrl);
             });
         }
 
@@ -122,6 +129,8 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 Out(PropertyView + "705");
                 Assert.Equal("~//Default.aspx?TabId=701&agentType=View&PropertyID=705", In("seoup.test/homes/for-sale/seoup-test-lodge.aspx"));
                 Assert.Equal("", In("127.0.0.1/a(b.png"));
+                Site.Sql("REPLACE INTO dbo.PortalAlias VALUES (73, 7, 'agency.test/homes')");
+                Assert.Equal("~//Default.aspx?TabId=701&agentType=View&PropertyID=701", In("agency.test/homes/homes/for-sale/lake-view.aspx"));
             });
         }
 

@@ -91,7 +91,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin
                             if (paInfo != null)
                                 break;
                             else
-                                httpAlias = httpAlias.Replace("/" + s, "");
+                                httpAlias = httpAlias.Remove(httpAlias.Length - s.Length - 1);
                         }
                     }
                 }

@@ -258,7 +258,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                         if (z > 0)
                         {
                             if (pageExtension != "")
-                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, pageExtension, "-" + z + pageExtension);
+                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, Regex.Escape(pageExtension) + "$", "-" + z + pageExtension);
                             else
                                 UrlTemp = UrlTemp + "-" + z;
                         }
@@ -423,7 +423,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
                         if (z > 0)
                         {
                             if (pageExtension != "")
-                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, pageExtension, "-" + z + pageExtension);
+                                UrlTemp = System.Text.RegularExpressions.Regex.Replace(UrlTemp, Regex.Escape(pageExtension) + "$", "-" + z + pageExtension);
                             else
                                 UrlTemp = UrlTemp + "-" + z;
                         }
@@ -594,7 +594,8 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
 
             string urlOut = "/" + tabPath + @"/profile/" + urlUserName + pageExtension;
 
-            urlOut = ReplaceNationalCharacters(urlOut);
+            if (encodeNationalChars)
+                urlOut = ReplaceNationalCharacters(urlOut);
             string urlIn = @"/Default.aspx?TabId=" + tabID + "&afv=profile&uid=" + userId;
             var urlLink = new CategoryLinks();
             urlLink.Url = urlOut;
@@ -621,7 +622,8 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             }
             string urlOut = "/" + tabPath + @"/" + urlPropType + pageExtension;
 
-            urlOut = ReplaceNationalCharacters(urlOut);
+            if (encodeNationalChars)
+                urlOut = ReplaceNationalCharacters(urlOut);
 
             string SEOAgentType = CacheUtils.ReturnSEOAgentTypeByTabId(tabID);
             string SEOPropertyID = CacheUtils.ReturnSEOPropertyIDByTabId(tabID);
@@ -668,7 +670,8 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Utils
             }
             string urlOut = "/" + tabPath + "/" + urlPropValue + pageExtension;
 
-            urlOut = ReplaceNationalCharacters(urlOut);
+            if (encodeNationalChars)
+                urlOut = ReplaceNationalCharacters(urlOut);
 
             string SEOAgentType = CacheUtils.ReturnSEOAgentTypeByTabId(tabID);
             string SEOPropertyID = CacheUtils.ReturnSEOPropertyIDByTabId(tabID);
