@@ -9,10 +9,10 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
     {
         private const string PropertyView = "http://seoup.test/Default.aspx?TabId=701&agentType=View&PropertyID=";
 
-        private static string Out(string url)
+        private static string Out(string url, bool encodeNationalChars = true)
         {
             string parsedUrl;
-            bool parsed = new SEOPlugin().ParseUrl42x(url, out parsedUrl, ".aspx", "-", true);
+            bool parsed = new SEOPlugin().ParseUrl42x(url, out parsedUrl, ".aspx", "-", encodeNationalChars);
             Assert.Equal(parsed, parsedUrl != "");
             return parsedUrl;
         }
@@ -86,9 +86,7 @@ namespace ZalneLix.PropertyAgent.SEOUP.Plugin.Tests
                 Site.Sql("INSERT INTO dbo.ModuleSettings VALUES (7001, 'ZALNELIX_PropertyAgent_CONVERT_UPPER_TO_LOWER', 'False')");
                 Assert.Equal("seoup.test/Homes/For-Sale/Zuerich-Loft.aspx", Out(PropertyView + "703"));
                 Site.Sql("REPLACE INTO dbo.Ventrian_PropertyAgent_PropertyValue VALUES (706, 71, 'Genève Loft')");
-                string parsedUrl;
-                new SEOPlugin().ParseUrl42x(PropertyView + "706", out parsedUrl, ".aspx", "-", false);
-                Assert.Equal("seoup.test/Homes/For-Sale/Genève-Loft.aspx", parsedUrl);
+                Assert.Equal("seoup.test/Homes/For-Sale/Genève-Loft.aspx", Out(PropertyView + "706", false));
             });
         }
 
